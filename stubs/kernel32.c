@@ -19,12 +19,13 @@ intptr_t OpenFileMapping(int access, int inherit, const char *name)
 
 void *MapViewOfFile(intptr_t handle, uint32_t access, uint32_t high, uint32_t low, uint32_t size)
 {
-    void *at = mmap(NULL, size, PROT_READ, MAP_SHARED, handle - 1, (off_t)high << 32 | low);
-    struct view *view = at == MAP_FAILED ? NULL : malloc(sizeof *view);
-    if (!view)
-        return NULL;
+    struct view *view = malloc(sizeof *view);
+    void *at = view ? mmap(NULL, size, PROT_READ, MAP_SHARED, handle - 1, (off_t)high << 32 | low) : MAP_FAILED;
+    if (at == MAP_FAILED)
+        return free(view), NULL;
     *view = (struct view){ at, size, views };
-    return views = view, at;
+    views = view;
+    return at;
 }
 
 int UnmapViewOfFile(void *at)
