@@ -10,7 +10,7 @@ namespace SpeedfanReader.Tests
         // Publishes readings with the SpeedFan stand-in, or withdraws them when given none.
         private static void Publish(params String[] lists)
         {
-            Process.Start(AppContext.BaseDirectory + "../../../../../../stubs/speedfan", lists).WaitForExit();
+            Process.Start(AppContext.BaseDirectory + "../../../../../stubs/speedfan", lists).WaitForExit();
         }
 
         [Fact]
