@@ -53,19 +53,16 @@ namespace SpeedfanReader
         {
             SFSharedMem = new SpeedfanSharedMem();
 
-            IntPtr ipHandle = new IntPtr(0);
-            IntPtr lpData = new IntPtr(0);
-
             String strShareMemName = "SFSharedMemory_ALM";
             UInt32 uiSize = (UInt32)Marshal.SizeOf(SFSharedMem);
 
-            ipHandle = OpenFileMapping(FILE_MAP_READ, false, strShareMemName);
+            IntPtr ipHandle = OpenFileMapping(FILE_MAP_READ, false, strShareMemName);
 
             try
             {
                 if (ipHandle != IntPtr.Zero)
                 {
-                    lpData = MapViewOfFile(ipHandle, FILE_MAP_READ, 0, 0, uiSize);
+                    IntPtr lpData = MapViewOfFile(ipHandle, FILE_MAP_READ, 0, 0, uiSize);
 
                     try
                     {
@@ -91,21 +88,18 @@ namespace SpeedfanReader
         }
         private static void RefreshMember()
         {
-            _Temps = null;
             _Temps = new Int32[SFSharedMem.NumTemps];
             for (int i = 0; i < SFSharedMem.NumTemps; i++)
             {
                 _Temps[i] = SFSharedMem.temps[i];
             }
 
-            _Fans = null;
             _Fans = new Int32[SFSharedMem.NumFans];
             for (int i = 0; i < SFSharedMem.NumFans; i++)
             {
                 _Fans[i] = SFSharedMem.fans[i];
             }
 
-            _Volts = null;
             _Volts = new Int32[SFSharedMem.NumVolts];
             for (int i = 0; i < SFSharedMem.NumVolts; i++)
             {
